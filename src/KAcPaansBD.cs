@@ -50,17 +50,16 @@ namespace KAcPaansBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationObjectFaultedException)
             {
                 InicializaServer();
                 object tra = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return (tra == null) ? DBNull.Value : tra;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                object tra = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return (tra == null) ? DBNull.Value : tra;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -465,7 +464,7 @@ namespace KAcPaansBD
                 throw new COMException(ex.Message);
             }
 
-            catch (System.ServiceModel.CommunicationException)
+            catch (System.ServiceModel.CommunicationObjectFaultedException)
             {
                 InicializaServer();
                 object[] aDtIn = (object[])pDataIN;
@@ -474,14 +473,10 @@ namespace KAcPaansBD
                 pDataOUT = aDtOut;
                 return tiPrograma;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                object[] aDtIn = (object[])pDataIN;
-                object[] aDtOut;
-                int tiPrograma = com.EjecutarSQL(aDtIn, out aDtOut, out pStError);
-                pDataOUT = aDtOut;
-                return tiPrograma;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

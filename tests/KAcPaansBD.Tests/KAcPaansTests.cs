@@ -3,7 +3,9 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using KAcPaansBD.ServiceReference;
 using KAcPaansServer;
+using KactusDiscovery;
 using Xunit;
 
 namespace KAcPaansBD.Tests
@@ -136,8 +138,44 @@ namespace KAcPaansBD.Tests
             string error;
             servidor.Abort();
             servidor = ServidorKactus.Abrir("127.0.0.1", puerto);
+            Assert.Throws<COMException>(() => kactus.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error));
             Assert.Equal(0, kactus.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error));
             Assert.Equal(new object[] { "SELECT 2" }, dataOut);
+
+            /**************   Si la conexión cae después de ejecutar, la llamada no se repite */
+            servidor.Abort();
+            servidor = new ServiceHost(typeof(ServidorQueSeCae));
+            KnownTypesBehavior.Aplicar(servidor.AddServiceEndpoint(typeof(IKAcPaansWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://127.0.0.1:" + puerto + "/"));
+            servidor.Open();
+            Assert.Throws<COMException>(() => kactus.EjecutarSQL(new object[] { "SELECT 3" }, out dataOut, out error));
+            Assert.Equal(0, ServidorQueSeCae.Ejecuciones);
+            Assert.Throws<COMException>(() => kactus.EjecutarSQL(new object[] { "INSERT 1" }, out dataOut, out error));
+            Assert.Equal(1, ServidorQueSeCae.Ejecuciones);
+            int errores;
+            object owner = null;
+            Assert.Throws<COMException>(() => kactus.AS_ApplyUpdates("clientes", new object[] { "ana" }, -1, out errores, ref owner));
+            Assert.Equal(2, ServidorQueSeCae.Ejecuciones);
+        }
+
+        public class ServidorQueSeCae : ServidorKactus, IKAcPaansWCF
+        {
+            public static int Ejecuciones;
+
+            public new int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
+            {
+                Ejecuciones++;
+                int resultado = base.EjecutarSQL(pDataIN, out pDataOUT, out pStError);
+                OperationContext.Current.Channel.Abort();
+                return resultado;
+            }
+
+            public new object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+            {
+                Ejecuciones++;
+                object resultado = base.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                OperationContext.Current.Channel.Abort();
+                return resultado;
+            }
         }
 
         [Fact]
