@@ -19,9 +19,9 @@ namespace KAcPaansServer
         private static readonly Dictionary<string, object[]> parametros = new Dictionary<string, object[]>();
         private string usuario, empresa;
 
-        public static ServiceHost Abrir(string host, string port)
+        public static ServiceHost Abrir(string host, string port, Type servicio = null)
         {
-            ServiceHost servidor = new ServiceHost(typeof(ServidorKactus));
+            ServiceHost servidor = new ServiceHost(servicio ?? typeof(ServidorKactus));
             KnownTypesBehavior.Aplicar(servidor.AddServiceEndpoint(typeof(IKAcPaansWCF), new NetTcpBinding(SecurityMode.None), string.Format("net.tcp://{0}:{1}/", host, port)));
             servidor.Open();
             return servidor;

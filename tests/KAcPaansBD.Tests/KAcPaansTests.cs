@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KAcPaansBD.ServiceReference;
 using KAcPaansServer;
-using KactusDiscovery;
 using Xunit;
 
 namespace KAcPaansBD.Tests
@@ -144,9 +143,7 @@ namespace KAcPaansBD.Tests
 
             /**************   Si la conexión cae después de ejecutar, la llamada no se repite */
             servidor.Abort();
-            servidor = new ServiceHost(typeof(ServidorQueSeCae));
-            KnownTypesBehavior.Aplicar(servidor.AddServiceEndpoint(typeof(IKAcPaansWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://127.0.0.1:" + puerto + "/"));
-            servidor.Open();
+            servidor = ServidorKactus.Abrir("127.0.0.1", puerto, typeof(ServidorQueSeCae));
             Assert.Throws<COMException>(() => kactus.EjecutarSQL(new object[] { "SELECT 3" }, out dataOut, out error));
             Assert.Equal(0, ServidorQueSeCae.Ejecuciones);
             Assert.Throws<COMException>(() => kactus.EjecutarSQL(new object[] { "INSERT 1" }, out dataOut, out error));
