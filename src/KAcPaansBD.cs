@@ -10,7 +10,7 @@ namespace KAcPaansBD
     [ComVisible(true)]
     public interface IKAcPaans
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -30,11 +30,11 @@ namespace KAcPaansBD
         private ServiceReference.IKAcPaansWCF com;
         private object g_data_in, g_data_out;
         private string g_Txterror;
-        private string g_valueA, g_valueB;
+        private string g_servidor, g_puerto;
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
@@ -484,12 +484,12 @@ namespace KAcPaansBD
             }
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
             /******************   Proceso que llama al serviceWrapper para descubrir el EndPoint del servicio */
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<ServiceReference.IKAcPaansWCF>(valueA, valueB).Channel;
+            g_servidor = servidor;
+            g_puerto = puerto;
+            com = new ServiceWrapper<ServiceReference.IKAcPaansWCF>(servidor, puerto).Channel;
         }
 
         void OnChannelFaulted(object sender, EventArgs e)

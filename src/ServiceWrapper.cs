@@ -11,10 +11,10 @@ namespace KactusDiscovery
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
-            /******************   El EndPoint del servicio: valueA es el servidor de aplicaciones, valueB su puerto */
-            EndpointAddress endPoint = new EndpointAddress(string.Format("net.tcp://{0}:{1}/", valueA, valueB));
+            /******************   El EndPoint del servicio en el servidor de aplicaciones */
+            EndpointAddress endPoint = new EndpointAddress(string.Format("net.tcp://{0}:{1}/", servidor, puerto));
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), endPoint);
             KnownTypesBehavior.Aplicar(factory.Endpoint);
             Channel = factory.CreateChannel();
