@@ -403,8 +403,7 @@ namespace KAcPaansBD
             try
             {
                 object[] tPrograma = (object[])pDataIN;
-                int tiPrograma = com.GenerarRMT(tPrograma);
-                return tiPrograma;
+                return com.GenerarRMT(tPrograma);
             }
             catch (System.ServiceModel.FaultException ex)
             {
